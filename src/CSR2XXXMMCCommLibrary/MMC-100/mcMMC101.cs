@@ -398,7 +398,7 @@ namespace SELNOVIA.Controller.MMC100 {
                     case rxState.POS:
                         msg = msg.Replace("#", "");
                         pos = msg.IndexOf(',');
-                        retVal.Append("Axis #" + Axis.ToString() + " Calculated Position: " + msg.Substring(0, pos - 1));
+                        retVal.Append("Axis #" + Axis.ToString() + " Calculated Position: " + msg.Substring(0, pos));
                         retVal.Append("\n");
                         msg = msg.Remove(0, pos + 1);
                         retVal.Append("Axis #" + Axis.ToString() + " Encoder Position: " + msg);

@@ -32,7 +32,11 @@ namespace SELNOVIA.Upload
 
         public void SerializeActiveStageToFile(string filename)
         {
-
+            XmlSerializer mySerializer =
+            new XmlSerializer(typeof(ucUploadHistory));
+            TextWriter myWriter = new StreamWriter(filename);
+            mySerializer.Serialize(myWriter, myHistory);
+            myWriter.Close();
         }
     }
 }
