@@ -23,11 +23,16 @@ namespace SELNOVIA.COMM
             get { return _Axes; }
         }
 
-        public bool IsValidDevice { get; set; }
-        public bool IsDiscovery { get; set; }
-        public string PortName { get; set; }
-        public int InMsgCount { get; set; }
-        public int OutMsgCount { get; set; }
+        private bool _IsValidDevice;
+        public bool IsValidDevice { get => _IsValidDevice; set => _IsValidDevice = value; }
+        private bool _IsDiscovery;
+        public bool IsDiscovery { get => _IsDiscovery; set => _IsDiscovery = value; }
+        private string _PortName;
+        public string PortName { get => _PortName; set => _PortName = value; }
+        private int _InMsgCount;
+        public int InMsgCount { get => _InMsgCount; set => _InMsgCount = value; }
+        private int _OutMsgCount;
+        public int OutMsgCount { get => _OutMsgCount; set => _OutMsgCount = value; }
 
         public bool IsOpen
         {
