@@ -48,7 +48,13 @@ namespace SELNOVIA.Examples
             mcInstruction instruction = new mcInstruction(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "commands.xml"));
             foreach (string msg in args)
             {
-                mcCommand command = instruction.getCommand(msg.TrimStart("0123456789".ToCharArray()).Substring(0, 3));
+                string cmd = msg.TrimStart("0123456789".ToCharArray());
+                if (cmd.Length == msg.Length || cmd.Length < 3)
+                {
+                    Console.WriteLine("> " + msg + ": expected <axis><CMD>? or <axis><CMD><value>, e.g. 1POS?");
+                    continue;
+                }
+                mcCommand command = instruction.getCommand(cmd.Substring(0, 3));
                 Console.WriteLine("> " + msg + ((command != null) ? " (" + command.CmdNName + ")" : ""));
                 controller.TransmitMessage(msg, true);
                 instruction.updateHistory(msg);
