@@ -108,6 +108,14 @@ namespace SELNOVIA.Tests
                 lines.Where(l => l.Substring(7, 2) == "04").Select(l => l.Substring(0, 13)));
             Assert.All(lines, l => Assert.Equal(0, Utils.HexToByte(l.Substring(1)).Sum(b => b) % 256));
             Assert.Equal(":00000001FF", lines.Last());
+
+            // a blank word is written as erased memory, to the file just read
+            image.Record[1].Data[2] = "xxxxxx";
+            image.storeToFile(file);
+            hex.Clear();
+            hex.loadFromFile(file);
+            Assert.Equal("000004 000005 FFFFFF 000007", hex.Record[1].DispData);
+            Assert.All(File.ReadAllLines(file), l => Assert.Equal(0, Utils.HexToByte(l.Substring(1)).Sum(b => b) % 256));
         }
 
         [Fact]
@@ -160,6 +168,8 @@ namespace SELNOVIA.Tests
 
             log.SerializeActiveStageToFile(file);
             ucUploadLog read = new ucUploadLog();
+            read.DeserializeFileToActiveStage(file);
+            read.SerializeActiveStageToFile(file);
             read.DeserializeFileToActiveStage(file);
 
             Assert.Equal(new[] { "1.0>1.1 2026-12-01 09:30 tech Normal", "1.1>1.2 2026-12-10 14:05 lab Boot" },

@@ -114,6 +114,10 @@ namespace SELNOVIA.Tests
             Assert.Equal("1.2", stage.FirmwareVersion);
             Assert.Equal(200f, stage.Acceleration);
             Assert.Equal(0f, host.Stages[0].PIDkp);
+
+            Decode(host, 2, "PID", "#1.5,2,3");
+            Assert.Equal(2f, stage.PIDki);
+            Assert.Equal(3f, stage.PIDkd);
         }
 
         [Fact]
@@ -125,6 +129,8 @@ namespace SELNOVIA.Tests
             Assert.Equal("Axis #1 In Open Loop Mode", Paint(host, 1, "FBK", "#0"));
             Assert.Equal("Axis #1 In Closed Loop Mode", Paint(host, 1, "FBK", "#3"));
             Assert.Equal("Axis #1 Motor current is on", Paint(host, 1, "MOT", "#1"));
+            Assert.Equal("Axis #1 Encoder Resolution: 0.1 um", Paint(host, 1, "ENC", "#0.1"));
+            Assert.EndsWith(" Ki: 2 Kd: 3", Paint(host, 1, "PID", "#1.5,2,3"));
             Assert.Equal("Axis #1 E1 Overrun" + Environment.NewLine + "Axis #1 E2 Limit" + Environment.NewLine,
                 Paint(host, 1, "ERR", "#E1 Overrun\r\n#E2 Limit\r\n"));
             Assert.Equal("Axis #1 ? Response: #7", Paint(host, 1, "XYZ", "#7"));

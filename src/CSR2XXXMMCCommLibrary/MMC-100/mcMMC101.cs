@@ -149,9 +149,9 @@ namespace SELNOVIA.Controller.MMC100 {
                         PIDkp = Convert.ToSingle(msg.Substring(0, pos));
                         msg = msg.Remove(0, pos + 1);
                         pos = msg.IndexOf(',');
-                        PIDki = pos > 1 ? Convert.ToSingle(msg.Substring(0, pos)) : 0;
+                        PIDki = pos > 0 ? Convert.ToSingle(msg.Substring(0, pos)) : 0;
                         msg = msg.Remove(0, pos + 1);
-                        PIDkd = msg.Length > 1 ? Convert.ToSingle(msg) : 0;
+                        PIDkd = msg.Length > 0 ? Convert.ToSingle(msg) : 0;
                     }catch { Console.WriteLine("Failure to convert for PID"); }
                     break;
                 case rxState.POS:
@@ -297,7 +297,7 @@ namespace SELNOVIA.Controller.MMC100 {
                     case rxState.ENC:
                         msg = msg.Replace("#", "");
                         msg = msg.Replace(" ", "");
-                        retVal.Append("Axis #" + Axis.ToString() + " Encoder Resolution: " + msg.Substring(1, msg.Length - 1) + " um");
+                        retVal.Append("Axis #" + Axis.ToString() + " Encoder Resolution: " + msg + " um");
                         break;
                     case rxState.EPL:
                         msg = msg.Replace("#", "");
@@ -385,12 +385,12 @@ namespace SELNOVIA.Controller.MMC100 {
                         retVal.Append("Axis #" + Axis.ToString() + " PID Kp: " + msg.Substring(0, pos));
                         msg = msg.Remove(0, pos + 1);
                         pos = msg.IndexOf(',');
-                        if (pos > 1)
+                        if (pos > 0)
                             retVal.Append(" Ki: " + msg.Substring(0, pos));
                         else
                             retVal.Append(" Ki: 0");
                         msg = msg.Remove(0, pos + 1);
-                        if (msg.Length > 1)
+                        if (msg.Length > 0)
                             retVal.Append(" Kd: " + msg);
                         else
                             retVal.Append(" Kd: 0");

@@ -271,7 +271,7 @@ namespace SELNOVIA.Firmware
 
                     for (int i = 0; i < 4; i++)
                     {
-                        string data = hf.Data[i];
+                        string data = (hf.Data[i] == "xxxxxx") ? "FFFFFF" : hf.Data[i];
                         sb_line.Append(data.Substring(4, 2) + data.Substring(2, 2) + data.Substring(0, 2) + "00");
                     }
 
@@ -433,7 +433,7 @@ namespace SELNOVIA.Firmware
             Version = Path.GetFileNameWithoutExtension(filename);
 
 
-            Stream = new StreamReader(filename);
+            using (Stream = new StreamReader(filename))
             while ((strLine = Stream.ReadLine()) != null)
             {
                 flag = true;

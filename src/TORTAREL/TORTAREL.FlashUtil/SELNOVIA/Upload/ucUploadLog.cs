@@ -20,14 +20,18 @@ namespace SELNOVIA.Upload
             XmlSerializer mySerializer =
             new XmlSerializer(typeof(ucUploadHistory));
             // To read the file, create a FileStream.
-            TextReader myFileStream = new StreamReader(filename);
-            XmlReaderSettings settings = new XmlReaderSettings();
-            settings.DtdProcessing = DtdProcessing.Prohibit;
-            settings.XmlResolver = null;
-            XmlReader myReader = XmlReader.Create(myFileStream, settings);
-            // Call the Deserialize method and cast to the object type.
-            myHistory =
-            (ucUploadHistory)mySerializer.Deserialize(myReader);
+            using (TextReader myFileStream = new StreamReader(filename))
+            {
+                XmlReaderSettings settings = new XmlReaderSettings();
+                settings.DtdProcessing = DtdProcessing.Prohibit;
+                settings.XmlResolver = null;
+                using (XmlReader myReader = XmlReader.Create(myFileStream, settings))
+                {
+                    // Call the Deserialize method and cast to the object type.
+                    myHistory =
+                    (ucUploadHistory)mySerializer.Deserialize(myReader);
+                }
+            }
         }
 
         public void SerializeActiveStageToFile(string filename)
