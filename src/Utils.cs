@@ -36,8 +36,8 @@ namespace SELNOVIA
         /// <returns></returns>
         public static string IntToHex(Int32 input, int length)
         {
-            string tomb = "00000000000" + input.ToString("X");
-            return (tomb.Substring(tomb.Length - length, length));
+            string padded = "00000000000" + input.ToString("X");
+            return (padded.Substring(padded.Length - length, length));
         }
         /// <summary>
         /// IntToHex to always return 4 character hex
@@ -46,14 +46,14 @@ namespace SELNOVIA
         /// <returns></returns>
         public static string IntToHex16(Int32 input)
         {
-            string tomb = "0000" + input.ToString("X");
-            return (tomb.Substring(tomb.Length - 4, 4));
+            string padded = "0000" + input.ToString("X");
+            return (padded.Substring(padded.Length - 4, 4));
         }
 
         public static string IntToHex24(Int32 input)
         {
-            string tomb = "000000" + input.ToString("X");
-            return (tomb.Substring(tomb.Length - 6, 6));
+            string padded = "000000" + input.ToString("X");
+            return (padded.Substring(padded.Length - 6, 6));
         }
 
         /// <summary>

@@ -46,8 +46,8 @@ namespace SELNOVIA.Controller.MMC100
         {
             _History = new ObservableCollection<string>();
 
-            XDocument xdParts = XDocument.Load(xmlFile);
-            Commands = GetCommands(xdParts.Element("commands"));
+            XDocument xdCommands = XDocument.Load(xmlFile);
+            Commands = GetCommands(xdCommands.Element("commands"));
 
             XDocument xdFoe = XDocument.Load(xmlFile);
 
