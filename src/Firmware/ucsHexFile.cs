@@ -311,7 +311,7 @@ namespace SELNOVIA.Firmware
         {
             int iBaseAddress = Utils.HexToInt(hf.Address);
 
-            iBaseAddress -= 16252928; 
+            iBaseAddress -= 0xF80000; 
 
             int iDataPos, iDataPos2;
 
@@ -376,7 +376,7 @@ namespace SELNOVIA.Firmware
 
             Record.Clear();
             Config.Clear();
-            for (int i = 0; i < 11008; i++)
+            for (int i = 0; i < PAGE_COUNT * 128; i++)
             {
                 ucsHexField hf = new ucsHexField(Utils.IntToHex24(iStart));
 

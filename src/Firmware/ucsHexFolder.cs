@@ -136,7 +136,7 @@ namespace SELNOVIA.Firmware
         {
             CompareFile = new ucsHexFile();
 
-            for (int i = 0; i < 11008; i++)
+            for (int i = 0; i < PAGE_COUNT * 128; i++)
             {
                 ucsHexField hf = new ucsHexField(DiskFile.Record[i].Address);
 
