@@ -157,8 +157,7 @@ namespace SELNOVIA
         //convert a string of hex to byte
         public static byte HexToByte8(string msg)
         {
-            byte n = Convert.ToByte(msg.Substring(0, 2), 16);
-            return n;
+            return Convert.ToByte(msg.Substring(0, 2), 16);
         }
 
         public static string Byte8ToHex(byte bIn)

@@ -212,7 +212,7 @@ namespace SELNOVIA.Firmware
             StringBuilder sb = new StringBuilder(6);
             string tmp;
 
-            int addhi = (int)(_CurrentAddress  & 0xFFFF);
+            int addhi = _CurrentAddress & 0xFFFF;
             tmp = Config[addhi / 8].Data[(addhi % 8) / 2];
 
             if (tmp == "xxxxxx")

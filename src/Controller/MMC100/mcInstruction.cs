@@ -48,14 +48,6 @@ namespace SELNOVIA.Controller.MMC100
 
             XDocument xdCommands = XDocument.Load(xmlFile);
             Commands = GetCommands(xdCommands.Element("commands"));
-
-            XDocument xdFoe = XDocument.Load(xmlFile);
-
-            var foeQuery = from Command
-                           in xdFoe.Elements("Commands").Elements("Command")
-                           select Command;
-            
-            
         }
 
 

@@ -618,7 +618,7 @@ namespace SELNOVIA.Controller.MMC100
                 }
                 catch (Exception ex)
                 {
-                    System.Diagnostics.Trace.WriteLine(ex.Message.ToString());
+                    System.Diagnostics.Trace.WriteLine(ex.Message);
                 }
 
 

@@ -438,7 +438,7 @@ namespace SELNOVIA.Controller.MMC100 {
 
                 }
             }catch(Exception ex){
-                System.Diagnostics.Trace.WriteLine("Bad Response Decoding : " + ex.Message.ToString());
+                System.Diagnostics.Trace.WriteLine("Bad Response Decoding : " + ex.Message);
                 retVal = new StringBuilder(1024);
                 retVal.Append("Axis #" + Axis.ToString() + " ? Bad Response");
             }
